@@ -115,6 +115,7 @@ public class CopperBars : MonoBehaviour
             {
                 go = new GameObject($"CopperBar_{i}", typeof(RectTransform), typeof(Image));
                 go.transform.SetParent(transform, false);
+                go.GetComponent<Image>().sprite = GetWhitePixelSprite();
             }
 
             var rt = go.GetComponent<RectTransform>();
