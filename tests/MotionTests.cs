@@ -29,10 +29,10 @@ public class MotionTests : DemoTest
 
         Engine.Frame();
         NearPosition(new Vector2(100f, 200f), RectOf(bouncy));
-        Engine.Run(29);
+        Engine.Run(69);
 
-        NearPosition(new Vector2(100f, 200f) + SineBounce(0.6f) - SineBounce(0.02f), RectOf(bouncy));
-        NearPosition(new Vector2(-50f, 40f * Sin(2 * Math.PI * 0.6) - 40f * Sin(2 * Math.PI * 0.02)), RectOf(upDown));
+        NearPosition(new Vector2(100f, 200f) + SineBounce(1.4f) - SineBounce(0.02f), RectOf(bouncy));
+        NearPosition(new Vector2(-50f, 40f * Sin(2 * Math.PI * 1.4) - 40f * Sin(2 * Math.PI * 0.02)), RectOf(upDown));
     }
 
     [Fact]

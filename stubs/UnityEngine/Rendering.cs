@@ -89,7 +89,6 @@ namespace UnityEngine.UI
         public VertexHelper populatedMesh { get; private set; }
 
         protected virtual void Awake() { }
-        protected virtual void OnEnable() => SetVerticesDirty();
         public virtual void SetVerticesDirty() => _verticesDirty = true;
         protected virtual void OnPopulateMesh(VertexHelper vh) => vh.Clear();
 
