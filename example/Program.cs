@@ -138,7 +138,7 @@ public static class Program
         Engine.Run(110);
         Report();
 
-        string game = Scene.InstallVice("vice/games/demo.d64");
+        Scene.InstallVice("vice/games/demo.d64");
         bool started = ViceLauncher.Launch("vice/games/demo.d64");
         string argsFile = Path.Combine(Application.streamingAssetsPath, "vice-args.txt");
         for (int i = 0; i < 100 && !File.Exists(argsFile); i++) Thread.Sleep(50);
