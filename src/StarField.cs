@@ -241,6 +241,19 @@ public class StarField : MaskableGraphic
         float enterY = -Mathf.Sign(_dir.y) * halfH;
         float x = Mathf.Abs(_dir.x) > 0.01f ? enterX : Random.Range(-halfW, halfW);
         float y = Mathf.Abs(_dir.y) > 0.01f ? enterY : Random.Range(-halfH, halfH);
+        // Sikmy smer: hvezda vstoupi jen jednim z obou okraju (podle toho, kolik hvezd jim proleti), podel nej nahodne - ne v rohu.
+        if (Mathf.Abs(_dir.x) > 0.01f && Mathf.Abs(_dir.y) > 0.01f)
+        {
+            float throughSide = Mathf.Abs(_dir.x) * halfH;
+            if (Random.Range(0f, throughSide + Mathf.Abs(_dir.y) * halfW) < throughSide)
+            {
+                y = Random.Range(-halfH, halfH);
+            }
+            else
+            {
+                x = Random.Range(-halfW, halfW);
+            }
+        }
         return new Vector2(x, y);
     }
 }

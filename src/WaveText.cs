@@ -237,9 +237,10 @@ public class WaveText : MonoBehaviour
     // Konce radku se v jednoradkovem scrolleru nahrazuji mezerami.
     string ConvertNewLines(string text)
     {
-        text = text.Replace(Environment.NewLine + Environment.NewLine,
+        text = text.Replace("\r\n", "\n"); // soubor ulozeny s CRLF i s LF, at je system jakykoli
+        text = text.Replace("\n\n",
                             "                                                           "); // prazdny radek = dlouha mezera
-        return text.Replace(Environment.NewLine, "     "); // 5x mezera
+        return text.Replace("\n", "     "); // 5x mezera
     }
 
     float CanvasHalfWidth

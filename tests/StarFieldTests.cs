@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -84,6 +85,26 @@ public class StarFieldTests : DemoTest
             }
         }
         Assert.True(respawned >= 20, $"{respawned} respawns");
+
+        // Sikmy smer: hvezdy vstupuji levym i spodnim okrajem, podel nich rozprostrene, ne v jednom rohu.
+        var diagonal = Load(Create<StarField>(typeof(CanvasRenderer)), ("starCount", 20), ("useCanvasSize", false), ("areaSize", new Vector2(100f, 60f)),
+            ("edgeMargin", 0f), ("direction", new Vector2(3f, 2f)));
+        Engine.Frame();
+        var entries = new List<Vector2>();
+        for (int frame = 0; frame < 100; frame++)
+        {
+            var before = Stars(diagonal);
+            Engine.Frame();
+            var after = Stars(diagonal);
+            for (int i = 0; i < after.Length; i++)
+            {
+                if (after[i].centre.x >= before[i].centre.x && after[i].centre.y >= before[i].centre.y) continue;
+                Assert.True(after[i].centre.x == -50f || after[i].centre.y == -30f, $"respawn at {after[i].centre.x}, {after[i].centre.y}");
+                entries.Add(after[i].centre);
+            }
+        }
+        Assert.Contains(entries, p => p.x == -50f && p.y > -20f);
+        Assert.Contains(entries, p => p.y == -30f && p.x > -40f);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -100,6 +101,22 @@ public class WaveTextTests : DemoTest
         NearOffset(new Vector2(x + top, y), Offset(text, baseline, c + 1));
         NearOffset(new Vector2(x + top, y), Offset(text, baseline, c + 2));
         NearOffset(new Vector2(x + bottom, y), Offset(text, baseline, c + 3));
+    }
+
+    [Fact]
+    public void WaveText_joins_the_lines_of_a_file_saved_with_windows_line_endings()
+    {
+        string path = Path.Combine(Application.streamingAssetsPath, "text", "windows.txt");
+        File.WriteAllText(path, "AHOJ\r\nC64\r\n\r\nKONEC\r\n");
+        try
+        {
+            var wave = Load(Create<WaveText>(typeof(TMP_Text)), ("loadFromFile", true), ("textFilePath", "text/windows.txt"));
+            Assert.Equal("AHOJ" + new string(' ', 5) + "C64" + new string(' ', 59) + "KONEC" + new string(' ', 5), wave.GetComponent<TMP_Text>().text);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
     }
 
     [Fact]
