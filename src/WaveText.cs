@@ -381,7 +381,7 @@ public class WaveText : MonoBehaviour
                 float hueKey = hueAxis == HueAxis.PerVerticalOffset
                     ? (yOffset / Mathf.Max(amplitude, 0.001f)) * huePerChar
                     : i * huePerChar;
-                Color32 col32 = (Color32)Color.HSVToRGB(Mathf.Repeat(Time.time * hueSpeed + hueKey, 1f), saturation, value);
+                Color32 col32 = Color.HSVToRGB(Mathf.Repeat(Time.time * hueSpeed + hueKey, 1f), saturation, value);
                 colors[vertStart] = col32;
                 colors[vertStart + 1] = col32;
                 colors[vertStart + 2] = col32;
